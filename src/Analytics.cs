@@ -113,7 +113,7 @@ public class Analytics
         + "&rand=" + UnityEngine.Random.Range(0, 1000000).ToString("000000")
         + "&_id=" + visitorId
         + "&ua=" + UA
-        + "&res=" + Screen.width + "x" + Screen.height;
+        + "&res=" + width + "x" + height;
 
     if (!string.IsNullOrEmpty(data))
     {

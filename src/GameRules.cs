@@ -153,7 +153,7 @@ public class GameRules : MonoBehaviour
 		    if (data != null)
 		    {
 			    levelData = data;
-				LevelData.updateMap(data, map);
+				LevelData.updateMap(data, map, Matrix4x4.identity);
 				dialogTexts = StreamData.GetLevelTexts(data.id);
             }
 

@@ -213,9 +213,7 @@ public class LevelData {
     // For example "levels/02_level3a.json" gives chapter "02" and level "3a".
     string pathPattern = "[a-z]+/([0-9]+)_[a-zA-Z]+([0-9].+)\\.";
     var match = Regex.Match(path, pathPattern, RegexOptions.IgnoreCase);
-    // A failed match still has three groups, so this check does not reject paths that do not
-    // match.
-    if (match.Groups.Count > 2) {
+    if (match.Success) {
       return new ChapterAndLevel() {
         chapter = match.Groups[1].Value,
         level = match.Groups[2].Value

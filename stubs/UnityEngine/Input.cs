@@ -1,0 +1,90 @@
+// Stands in for Unity's Input and its input manager: keys, buttons, axes, mouse buttons and touches that the host holds.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine {
+    public enum KeyCode {
+        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, Delete = 127,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        Keypad0 = 256, Keypad1, Keypad2, Keypad3, Keypad4, Keypad5, Keypad6, Keypad7, Keypad8, Keypad9,
+        KeypadPeriod = 266, KeypadDivide, KeypadMultiply, KeypadMinus, KeypadPlus, KeypadEnter, KeypadEquals,
+        UpArrow = 273, DownArrow, RightArrow, LeftArrow,
+        RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306,
+        Mouse0 = 323, Mouse1, Mouse2
+    }
+
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+    public struct Touch {
+        public int fingerId { get; set; }
+        public Vector2 position { get; set; }
+        public TouchPhase phase { get; set; }
+    }
+
+    /// <summary>
+    /// The host holds keys by their KeyCode name ("UpArrow", "Space", "Mouse0") or buttons by name
+    /// ("Submit1"); a frame's Down and Up compare what is held with the previous frame.
+    /// </summary>
+    public static class Input {
+        static readonly HashSet<string> holding = new HashSet<string>();
+        static HashSet<string> current = new HashSet<string>();
+        static HashSet<string> previous = new HashSet<string>();
+        static Touch[] touchList = new Touch[0];
+
+        /// <summary>The input manager: an axis's positive key comes first.</summary>
+        static readonly Dictionary<string, string[]> buttons = new Dictionary<string, string[]> {
+            ["Horizontal1"] = new[] { "RightArrow", "LeftArrow" },
+            ["Vertical1"] = new[] { "UpArrow", "DownArrow" },
+            ["Submit1"] = new[] { "Return" },
+            ["Cancel1"] = new[] { "Escape" },
+        };
+
+        public static void Hold(string name) => holding.Add(name);
+        public static void Release(string name) => holding.Remove(name);
+        public static void ReleaseAll() => holding.Clear();
+        /// <summary>What touches and touchCount answer until changed.</summary>
+        public static void SetTouches(params Touch[] touches) => touchList = (Touch[])touches.Clone();
+
+        internal static void NewFrame() {
+            previous = current;
+            current = new HashSet<string>(holding);
+        }
+
+        internal static void Clear() {
+            holding.Clear();
+            current = new HashSet<string>();
+            previous = new HashSet<string>();
+            touchList = new Touch[0];
+        }
+
+        static bool Button(HashSet<string> held, string name) =>
+            held.Contains(name) || buttons.TryGetValue(name, out string[] keys) && keys.Any(held.Contains);
+
+        /// <summary>-1, 0 or 1.</summary>
+        public static float GetAxis(string axisName) {
+            if (!buttons.TryGetValue(axisName, out string[] keys) || keys.Length < 2) return 0f;
+            return (current.Contains(keys[0]) ? 1f : 0f) - (current.Contains(keys[1]) ? 1f : 0f);
+        }
+
+        /// <summary>An axis name works as a button, held while any of its keys is.</summary>
+        public static bool GetButton(string buttonName) => Button(current, buttonName);
+        public static bool GetButtonDown(string buttonName) => Button(current, buttonName) && !Button(previous, buttonName);
+        public static bool GetButtonUp(string buttonName) => !Button(current, buttonName) && Button(previous, buttonName);
+
+        public static bool GetKey(KeyCode key) => current.Contains(key.ToString());
+        public static bool GetKeyDown(KeyCode key) => current.Contains(key.ToString()) && !previous.Contains(key.ToString());
+        public static bool GetKeyUp(KeyCode key) => !current.Contains(key.ToString()) && previous.Contains(key.ToString());
+
+        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
+        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
+        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
+
+        public static bool anyKey => current.Count > 0;
+        public static bool anyKeyDown => current.Any(name => !previous.Contains(name));
+
+        public static int touchCount => touchList.Length;
+        public static Touch[] touches => (Touch[])touchList.Clone();
+        public static Touch GetTouch(int index) => touchList[index];
+    }
+}
