@@ -75,27 +75,36 @@ public static class Play
 		return Host.quitRequested ? null : Screen();
 	}
 
+	/// <summary>
+	/// Frames an input is held for a turn: it is released on the turn's last frame, while the move
+	/// still runs, as a player's short press; released later, Move keeps the direction planned.
+	/// </summary>
+	static int HoldFrames => TurnFrames - 1;
+
 	/// <summary>Holds a key until one turn has passed, then releases it.</summary>
 	static void Hold(string key)
 	{
 		Input.Hold(key);
-		Host.Frames(TurnFrames);
+		Host.Frames(HoldFrames);
 		Input.Release(key);
-		Host.Frames(2);
+		AfterTurn();
 	}
 
 	/// <summary>A touch held for a turn, its last frame Ended, then lifted.</summary>
 	static void Touch(Vector2 position)
 	{
-		for (int frame = 0; frame < TurnFrames; frame++)
+		for (int frame = 0; frame < HoldFrames; frame++)
 		{
-			var phase = frame == 0 ? TouchPhase.Began : frame == TurnFrames - 1 ? TouchPhase.Ended : TouchPhase.Stationary;
+			var phase = frame == 0 ? TouchPhase.Began : frame == HoldFrames - 1 ? TouchPhase.Ended : TouchPhase.Stationary;
 			Input.SetTouches(new UnityEngine.Touch { position = position, phase = phase });
 			Host.Frame();
 		}
 		Input.SetTouches();
-		Host.Frames(2);
+		AfterTurn();
 	}
+
+	/// <summary>The turn ends, its checks run, and what they showed gets its Start.</summary>
+	static void AfterTurn() => Host.Frames(TurnFrames + 2 - HoldFrames);
 
 	/// <summary>Clicks the active object of that name: its Button, OnPointerClick or OnMouseDown.</summary>
 	static bool Click(string name)

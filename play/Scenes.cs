@@ -192,7 +192,7 @@ public static class Scenes
 		rules.tipsTextDriver = tips;
 
 		var clock = Build.Ui("Clock", hud.transform).AddComponent<DriverClock>();
-		clock.rewindAnimationDurationInSeconds = 1f;
+		clock.rewindAnimationDurationInSeconds = 0.05f;
 		clock.Ticker = Build.Picture("ClockHand", clock.transform).rectTransform;
 		clock.TimePassed = Build.Picture("ClockFill", clock.transform);
 		var gears = Build.Ui("Gears", hud.transform).AddComponent<DriverGears>();
