@@ -14,4 +14,22 @@ public class BootTests : GameTest
 		Assert.Contains("Démo", screen);
 		Assert.Contains("Store initialized : 1 products", Log);
 	}
+
+	[Fact]
+	public void BootWithTheIndexMissingLogsAnInitErrorAndOpensTheMenuAllTheSame()
+	{
+		StreamData.indexFile = "missing.json";
+		try
+		{
+			var screen = Boot();
+
+			Assert.StartsWith("== LevelSelector ==", screen);
+			Assert.Contains("Choisissez un mode", screen);
+			Assert.Contains("Init error", Log);
+		}
+		finally
+		{
+			StreamData.indexFile = "index.json";
+		}
+	}
 }
