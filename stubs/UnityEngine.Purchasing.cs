@@ -1,4 +1,4 @@
-// Stands in for Unity IAP (UnityEngine.Purchasing), the app store: Initialize answers on the next frame with the configured products; a purchase is declined unless UnityPurchasing.paymentAccepted.
+// Stands in for Unity IAP (UnityEngine.Purchasing), the app store: Initialize answers on the next frame with the configured products; a purchase is always declined.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -6,7 +6,7 @@ using System.Linq;
 namespace UnityEngine.Purchasing
 {
 	public enum ProductType { NonConsumable }
-	public enum InitializationFailureReason { PurchasingUnavailable }
+	public enum InitializationFailureReason { }
 	public enum PurchaseProcessingResult { Complete }
 	public enum PurchaseFailureReason { PaymentDeclined }
 
@@ -17,8 +17,6 @@ namespace UnityEngine.Purchasing
 	public interface IStoreListener
 	{
 		void OnInitialized(IStoreController controller, IExtensionProvider extensions);
-		void OnInitializeFailed(InitializationFailureReason error);
-		PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
 		void OnPurchaseFailed(Product product, PurchaseFailureReason reason);
 	}
 
@@ -46,10 +44,7 @@ namespace UnityEngine.Purchasing
 		public Product WithID(string id) => all.FirstOrDefault(product => product.definition.id == id);
 	}
 
-	public class PurchaseEventArgs
-	{
-		public Product purchasedProduct;
-	}
+	public class PurchaseEventArgs { }
 
 	public class StandardPurchasingModule : IPurchasingModule
 	{
@@ -71,11 +66,6 @@ namespace UnityEngine.Purchasing
 
 	public static class UnityPurchasing
 	{
-		/// <summary>
-		/// Set only by a test's own call: then a purchase is paid; otherwise it is declined.
-		/// </summary>
-		public static bool paymentAccepted;
-
 		public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
 		{
 			var products = new ProductCollection { all = builder.products.Select(definition => new Product { definition = definition }).ToArray() };
@@ -110,9 +100,7 @@ namespace UnityEngine.Purchasing
 
 			public void InitiatePurchase(string productId)
 			{
-				var product = products.WithID(productId);
-				if (paymentAccepted) listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product });
-				else listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
+				listener.OnPurchaseFailed(products.WithID(productId), PurchaseFailureReason.PaymentDeclined);
 			}
 		}
 	}

@@ -5,7 +5,6 @@ using System.Linq;
 
 namespace UnityEngine {
     public class Renderer : Component {
-        public bool enabled = true;
         public int sortingOrder;
         [SerializeField] Material materialAsset;
 
@@ -24,18 +23,11 @@ namespace UnityEngine {
     public class LineRenderer : Renderer {
         [SerializeField] Vector3[] positions = new Vector3[2];
 
-        public int positionCount {
-            get { return positions.Length; }
-            set { Array.Resize(ref positions, value); }
-        }
         public void SetPosition(int index, Vector3 position) => positions[index] = position;
-        public Vector3 GetPosition(int index) => positions[index];
     }
 
     public class TextMesh : Component {
         public string text = string.Empty;
-        public Color color = Color.white;
-        public int fontSize;
     }
 
     public class Sprite : Object { }
@@ -43,15 +35,8 @@ namespace UnityEngine {
     public class Material : Object {
         [SerializeField] Dictionary<string, float> floats = new Dictionary<string, float>();
 
-        public Material() { }
-        public Material(Material source) {
-            name = source.name;
-            floats = new Dictionary<string, float>(source.floats);
-        }
-
         public void SetFloat(string name, float value) => floats[name] = value;
         public float GetFloat(string name) => floats.TryGetValue(name, out float value) ? value : 0f;
-        public bool HasProperty(string name) => floats.ContainsKey(name);
     }
 
     public sealed class Shader : Object {
@@ -59,12 +44,11 @@ namespace UnityEngine {
     }
 
     public class Animator : Behaviour {
-        public float speed = 1f;
         [SerializeField] string stateName;
         [SerializeField] float normalizedTime;
         [SerializeField] bool inPlayback;
 
-        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) {
+        public void Play(string stateName, int layer, float normalizedTime) {
             this.stateName = stateName;
             this.normalizedTime = normalizedTime;
         }
@@ -72,18 +56,9 @@ namespace UnityEngine {
         public void StopPlayback() => inPlayback = false;
     }
 
-    public class AudioClip : Object { }
-
     public class AudioSource : Behaviour {
-        public AudioClip clip;
         public bool mute;
-        public float volume = 1f;
         public float pitch = 1f;
-        [SerializeField] bool playing;
-
-        public bool isPlaying => playing;
-        public void Play() => playing = true;
-        public void Stop() => playing = false;
     }
 
     /// <summary>An orthographic camera on a screen of Screen.width by Screen.height pixels.</summary>
@@ -123,8 +98,6 @@ namespace UnityEngine {
     }
 
     public class BoxCollider2D : Collider2D { }
-
-    public class CircleCollider2D : Collider2D { }
 
     public static class Physics {
         public static bool queriesHitTriggers = true;

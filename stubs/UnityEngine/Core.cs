@@ -59,7 +59,6 @@ namespace UnityEngine {
         internal bool isPrefab = Host.makingPrefabs;
         internal bool keepOnLoad;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, Type.EmptyTypes) { }
         /// <summary>typeof(RectTransform) among the types makes the transform a RectTransform.</summary>
         public GameObject(string name, params Type[] components) : this(name, false) {
@@ -111,8 +110,7 @@ namespace UnityEngine {
             foreach (Component c in components) if (c is T t) return t;
             return default(T);
         }
-        public T[] GetComponents<T>() => components.OfType<T>().ToArray();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+        public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
         /// <summary>Depth first, self first; objects inactive in the hierarchy are skipped unless asked.</summary>
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) {
             var found = new List<T>();
@@ -133,10 +131,9 @@ namespace UnityEngine {
         }
 
         /// <summary>Calls the method on every MonoBehaviour of this active object, private ones too.</summary>
-        public void SendMessage(string methodName, SendMessageOptions options = SendMessageOptions.RequireReceiver) => SendMessage(methodName, null, options);
-        public void SendMessage(string methodName, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
+        public void SendMessage(string methodName, SendMessageOptions options) {
             if (!activeInHierarchy) return;
-            if (!Host.Send(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
+            if (!Host.Send(this, methodName, null) && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
 
@@ -151,16 +148,14 @@ namespace UnityEngine {
         public GameObject gameObject => owner;
         public Transform transform => owner.transformComponent;
         public override string name { get => owner.name; set => owner.name = value; }
-        public string tag { get => owner.tag; set => owner.tag = value; }
+        public string tag { get => owner.tag; }
         public bool CompareTag(string tag) => owner.CompareTag(tag);
 
         public T GetComponent<T>() => owner.GetComponent<T>();
-        public T[] GetComponents<T>() => owner.GetComponents<T>();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => owner.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => owner.GetComponentsInChildren<T>(includeInactive);
+        public T GetComponentInChildren<T>() => owner.GetComponentInChildren<T>();
+        public T[] GetComponentsInChildren<T>() => owner.GetComponentsInChildren<T>();
         public T GetComponentInParent<T>() => owner.GetComponentInParent<T>();
-        public void SendMessage(string methodName, SendMessageOptions options = SendMessageOptions.RequireReceiver) => owner.SendMessage(methodName, null, options);
-        public void SendMessage(string methodName, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver) => owner.SendMessage(methodName, value, options);
+        public void SendMessage(string methodName, SendMessageOptions options = SendMessageOptions.RequireReceiver) => owner.SendMessage(methodName, options);
     }
 
     public class Behaviour : Component {
@@ -184,7 +179,6 @@ namespace UnityEngine {
             return coroutine;
         }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopAllCoroutines() => Host.StopCoroutines(this);
     }
 
     public sealed class Coroutine {
@@ -197,31 +191,11 @@ namespace UnityEngine {
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class SerializeField : Attribute { }
 
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class HideInInspector : Attribute { }
-
     [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
-    public abstract class PropertyAttribute : Attribute {
-        public int order { get; set; }
-    }
-
-    public class HeaderAttribute : PropertyAttribute {
-        public HeaderAttribute(string header) { }
-    }
-
-    public class TooltipAttribute : PropertyAttribute {
-        public TooltipAttribute(string tooltip) { }
-    }
-
-    public sealed class RangeAttribute : PropertyAttribute {
-        public RangeAttribute(float min, float max) { }
-    }
+    public abstract class PropertyAttribute : Attribute { }
 
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ExecuteInEditMode : Attribute { }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class DisallowMultipleComponent : Attribute { }
 
     /// <summary>Only an attribute: the required component is not added.</summary>
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]

@@ -266,6 +266,5 @@ namespace UnityEngine {
         public static float time => (float)(Host.frame / 60.0);
         public static float deltaTime => Host.FrameTime;
         public static float timeSinceLevelLoad => (float)((Host.frame - Host.loadFrame) / 60.0);
-        public static int frameCount => Host.frame;
     }
 }

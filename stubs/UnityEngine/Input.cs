@@ -4,20 +4,15 @@ using System.Linq;
 
 namespace UnityEngine {
     public enum KeyCode {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, Delete = 127,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Keypad0 = 256, Keypad1, Keypad2, Keypad3, Keypad4, Keypad5, Keypad6, Keypad7, Keypad8, Keypad9,
-        KeypadPeriod = 266, KeypadDivide, KeypadMultiply, KeypadMinus, KeypadPlus, KeypadEnter, KeypadEquals,
+        Return = 13, Escape = 27, Space = 32, M = 109,
+        KeypadMinus = 269, KeypadPlus = 270,
         UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-        RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306,
-        Mouse0 = 323, Mouse1, Mouse2
+        Mouse0 = 323
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Stationary, Ended }
 
     public struct Touch {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public TouchPhase phase { get; set; }
     }
@@ -42,7 +37,6 @@ namespace UnityEngine {
 
         public static void Hold(string name) => holding.Add(name);
         public static void Release(string name) => holding.Remove(name);
-        public static void ReleaseAll() => holding.Clear();
         /// <summary>What touches and touchCount answer until changed.</summary>
         public static void SetTouches(params Touch[] touches) => touchList = (Touch[])touches.Clone();
 
@@ -68,16 +62,12 @@ namespace UnityEngine {
         }
 
         /// <summary>An axis name works as a button, held while any of its keys is.</summary>
-        public static bool GetButton(string buttonName) => Button(current, buttonName);
         public static bool GetButtonDown(string buttonName) => Button(current, buttonName) && !Button(previous, buttonName);
         public static bool GetButtonUp(string buttonName) => !Button(current, buttonName) && Button(previous, buttonName);
 
-        public static bool GetKey(KeyCode key) => current.Contains(key.ToString());
         public static bool GetKeyDown(KeyCode key) => current.Contains(key.ToString()) && !previous.Contains(key.ToString());
         public static bool GetKeyUp(KeyCode key) => !current.Contains(key.ToString()) && previous.Contains(key.ToString());
 
-        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
 
         public static bool anyKey => current.Count > 0;
@@ -85,6 +75,5 @@ namespace UnityEngine {
 
         public static int touchCount => touchList.Length;
         public static Touch[] touches => (Touch[])touchList.Clone();
-        public static Touch GetTouch(int index) => touchList[index];
     }
 }

@@ -39,7 +39,7 @@ namespace UnityEngine {
         }
 
         public static int GetInt(string key, int defaultValue = 0) => Data.ints.TryGetValue(key, out int value) ? value : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => Data.floats.TryGetValue(key, out float value) ? value : defaultValue;
+        public static float GetFloat(string key, float defaultValue) => Data.floats.TryGetValue(key, out float value) ? value : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Data.strings.TryGetValue(key, out string value) ? value : defaultValue;
 
         public static void SetInt(string key, int value) => Set(Data.ints, key, value);
@@ -57,13 +57,6 @@ namespace UnityEngine {
             Data.ints.Remove(key);
             Data.floats.Remove(key);
             Data.strings.Remove(key);
-        }
-
-        public static bool HasKey(string key) => Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key);
-
-        public static void DeleteKey(string key) {
-            Forget(key);
-            Save();
         }
 
         public static void DeleteAll() {

@@ -3,7 +3,6 @@ namespace UnityEngine.SceneManagement {
     public struct Scene {
         public string name { get; internal set; }
         public string path => string.IsNullOrEmpty(name) ? string.Empty : "Assets/Scenes/" + name + ".unity";
-        public bool isLoaded => !string.IsNullOrEmpty(name);
     }
 
     public static class SceneManager {

@@ -25,7 +25,6 @@ namespace UnityEngine.Tilemaps {
             for (int i = 0; i < positionArray.Length; i++) SetTile(positionArray[i], tileArray[i]);
         }
         public TileBase GetTile(Vector3Int position) => cells.TryGetValue(position, out TileBase tile) ? tile : null;
-        public T GetTile<T>(Vector3Int position) where T : TileBase => GetTile(position) as T;
         public void ClearAllTiles() => cells.Clear();
 
         /// <summary>The bounds are always tight already.</summary>

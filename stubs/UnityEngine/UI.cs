@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
-using UnityEngine.EventSystems;
 
 namespace UnityEngine.Events {
     public delegate void UnityAction();
@@ -22,14 +21,7 @@ namespace UnityEngine.Events {
 }
 
 namespace UnityEngine.EventSystems {
-    public class UIBehaviour : MonoBehaviour { }
-
-    public class EventSystem : UIBehaviour { }
-
-    public class PointerEventData {
-        public PointerEventData(EventSystem eventSystem = null) { }
-        public Vector2 position { get; set; }
-    }
+    public class PointerEventData { }
 
     public interface IPointerClickHandler {
         void OnPointerClick(PointerEventData eventData);
@@ -37,34 +29,29 @@ namespace UnityEngine.EventSystems {
 }
 
 namespace UnityEngine.UI {
-    public class Graphic : UIBehaviour {
+    public class Graphic : MonoBehaviour {
         public Color color = Color.white;
         public RectTransform rectTransform => transform as RectTransform;
     }
 
-    public class MaskableGraphic : Graphic { }
-
-    public class Text : MaskableGraphic {
+    public class Text : Graphic {
         public string text = string.Empty;
         public int fontSize = 14;
     }
 
-    public class Image : MaskableGraphic {
+    public class Image : Graphic {
         public Sprite sprite;
         public float fillAmount = 1f;
     }
 
-    public class RawImage : MaskableGraphic { }
+    public class RawImage : Graphic { }
 
     public struct SpriteState {
         public Sprite highlightedSprite;
-        public Sprite pressedSprite;
-        public Sprite selectedSprite;
         public Sprite disabledSprite;
     }
 
-    public class Selectable : UIBehaviour {
-        public bool interactable = true;
+    public class Selectable : MonoBehaviour {
         public SpriteState spriteState;
     }
 
@@ -74,10 +61,10 @@ namespace UnityEngine.UI {
 
         [SerializeField] ButtonClickedEvent clicked = new ButtonClickedEvent();
 
-        public ButtonClickedEvent onClick { get => clicked; set => clicked = value; }
+        public ButtonClickedEvent onClick { get => clicked; }
     }
 
-    public class CanvasScaler : UIBehaviour {
+    public class CanvasScaler : MonoBehaviour {
         public float scaleFactor = 1f;
     }
 }
