@@ -7,10 +7,9 @@ using UnityEngine.UI;
 /// </summary>
 public static class Build
 {
-	public static GameObject Obj(string name, Transform parent = null, string tag = null, bool active = true)
+	public static GameObject Obj(string name, Transform parent = null, string tag = null)
 	{
-		var go = new GameObject(name);
-		return Place(go, parent, tag, active);
+		return Place(new GameObject(name), parent, tag, true);
 	}
 
 	/// <summary>A UI object: its transform is a RectTransform.</summary>
@@ -28,23 +27,23 @@ public static class Build
 	}
 
 	/// <summary>A text; with an id it is translated by TranslatedText at its Start.</summary>
-	public static Text Label(string name, Transform parent, string id = null, bool active = true)
+	public static Text Label(string name, Transform parent, string id = null)
 	{
-		var text = Ui(name, parent, active).AddComponent<Text>();
+		var text = Ui(name, parent).AddComponent<Text>();
 		if (id != null) text.gameObject.AddComponent<TranslatedText>().id = id;
 		return text;
 	}
 
-	public static Image Picture(string name, Transform parent, bool active = true)
+	public static Image Picture(string name, Transform parent)
 	{
-		var image = Ui(name, parent, active).AddComponent<Image>();
+		var image = Ui(name, parent).AddComponent<Image>();
 		image.sprite = Blank(name);
 		return image;
 	}
 
-	public static Button Btn(string name, Transform parent, string labelId = null, UnityAction onClick = null, bool active = true)
+	public static Button Btn(string name, Transform parent, string labelId = null, UnityAction onClick = null)
 	{
-		var go = Ui(name, parent, active);
+		var go = Ui(name, parent);
 		go.AddComponent<Image>();
 		var button = go.AddComponent<Button>();
 		if (labelId != null) Label("Label", go.transform, labelId);
