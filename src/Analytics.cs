@@ -56,17 +56,17 @@ public class Analytics
 
   public static void LevelCompleted(LevelData l, string data)
   {
-    TrackEvent("LevelStart", "Level", "Completed", "C" + l.chapter + "L" + l.level + "@" + l.path, null, data);
+    TrackEvent("LevelCompleted", "Level", "Completed", "C" + l.chapter + "L" + l.level + "@" + l.path, null, data);
   }
 
   public static void LevelFailed(LevelData l, int failureCount, string data)
   {
-    TrackEvent("LevelStart", "Level", "Failed", "C" + l.chapter + "L" + l.level + "@" + l.path, failureCount, data);
+    TrackEvent("LevelFailed", "Level", "Failed", "C" + l.chapter + "L" + l.level + "@" + l.path, failureCount, data);
   }
 
   internal static void LevelNote(LevelData l, int note)
   {
-    TrackEvent("LevelStart", "Level", "Note", "C" + l.chapter + "L" + l.level + "@" + l.path, note, null);
+    TrackEvent("LevelNote", "Level", "Note", "C" + l.chapter + "L" + l.level + "@" + l.path, note, null);
   }
 
   public static void TrackAction(string action)
@@ -80,14 +80,17 @@ public class Analytics
   }
 
   /// <summary>
-  /// Fire-and-forget: the empty callback ignores the response and any error, and the caller never
+  /// Fire-and-forget: the callback closes the response and ignores any error, and the caller never
   /// blocks.
   /// </summary>
   private static void SendRequest(string reqURL)
   {
     var req = (HttpWebRequest)WebRequest.Create(reqURL);
     req.Method = "POST";
-    req.BeginGetResponse(ar => { }, req);
+    req.BeginGetResponse(ar => {
+      // The response is closed at once, so its connection is freed for the next request.
+      try { req.EndGetResponse(ar).Close(); } catch (Exception) { }
+    }, req);
   }
 
   private static string GetRequest(string actionName, string data = null)

@@ -112,7 +112,7 @@ public class DocM : MonoBehaviour {
         if (state > 0) {
           finalPath.Add(data.path[i - 1] + positionOffset);
           orientations.Add(data.orientations[i - 1]);
-          teleportations.Add(data.path[i - 1] + DocM.GetVec3FromOrientation(data.orientations[i - 1]));
+          teleportations.Add(data.path[i - 1] + DocM.GetVec3FromOrientation(data.orientations[i - 1]) + positionOffset);
           // Ends the inner loop so a teleport takes a single turn whatever the distance.
           s = steps;
         }

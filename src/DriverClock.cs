@@ -32,7 +32,7 @@ public class DriverClock : MonoBehaviour {
   /// </summary>
   void OnTimeProgress (GameRules.EventTimeProgress evt) {
     lastOnTimeProgress = Time.time;
-    if (progress > evt.progress) {
+    if (progress > evt.progress && !animatingRewind) {
       StartCoroutine(AnimateRewind());
     }
     // Eases 9% of the remaining gap per event rather than jumping, so the hand glides between turn

@@ -20,6 +20,7 @@ public class DriverMenu : MonoBehaviour {
   Text editModeText;
   Image[] editModeImages;
   bool editModeActive;
+  bool editModeWanted;
 
   void Start() {
     menuButton.onClick.AddListener(ToggleMenu);
@@ -57,12 +58,13 @@ public class DriverMenu : MonoBehaviour {
   }
 
   void ToggleEditMode () {
-    bool target = !editModeActive;
+    bool target = editModeWanted = !editModeWanted;
     // Turning on takes effect 200 ms later, presumably so the click that toggles it is not also
-    // read as a placement; turning off is immediate. The visuals switch at once either way.
-    if (!editModeActive) {
+    // read as a placement, unless it was turned off again meanwhile; turning off is immediate.
+    // The visuals switch at once either way.
+    if (target) {
       AnimationHelper.Animations.setTimeout(this, () => {
-        editModeActive = true;
+        editModeActive = editModeWanted;
       }, 200);
     }
     else {
@@ -128,7 +130,7 @@ public class DriverMenu : MonoBehaviour {
     // mode.
     if (!open) {
       menuContent.SetActive(false);
-      if (editModeActive) {
+      if (editModeWanted) {
         ToggleEditMode();
       }
     }

@@ -53,7 +53,7 @@ public class GameRules : MonoBehaviour
 	private SpriteRenderer startPosLight;
 	private Transform endPosition;
 
-    private string[] dialogTexts;
+    private string[] dialogTexts = new string[0];
     private List<DialogLineData> dialogLines;
     private List<GameObject> echoTargets;
 
@@ -351,7 +351,7 @@ public class GameRules : MonoBehaviour
 	        animatedTP.SetFloat("_AnimTime", animatedDecorations.GetFloat("_AnimTime")*3);
         }
 
-        driverLock.transform.position = endPosition.position;
+        if (endPosition != null) driverLock.transform.position = endPosition.position;
     }
 
 	public void InitMap(GameObject map)
@@ -833,6 +833,7 @@ public class GameRules : MonoBehaviour
 		        || heroPrevGridPos == clonePreNextPos && clonePreCurrPos == heroCurrGridPos)
 		    {
 			    TriggerLose(clone);
+			    return;
 		    }
 
 		    // another end condition for case when a clone is looking right to you
@@ -843,7 +844,7 @@ public class GameRules : MonoBehaviour
 			    // animation it is (0,0) and only the copy's own cell is checked.
 			    var seekingPos = clonePreNextPos + new Vector3Int(diggyDirectionX * i, diggyDirectionY * i, 0);
 			    if (!heroCanSeeAt(seekingPos)) break;
-			    if (heroCurrGridPos == seekingPos) TriggerLose(clone);
+			    if (heroCurrGridPos == seekingPos) { TriggerLose(clone); return; }
 		    }
 	    }
     }

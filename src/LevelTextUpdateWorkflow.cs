@@ -28,11 +28,11 @@ public class LevelTextUpdateWorkflow : MonoBehaviour
 
     void Update()
     {
-        // The level is loaded again on each frame until displayedLevel catches up, so several
-        // loads can be in flight at once.
         if (displayedLevel == GameData.currentLevel) {
             return;
         }
+        // Set before the load, so a load that takes several frames is not started again.
+        displayedLevel = GameData.currentLevel;
 
         StreamData.GetLevel(GameData.currentLevel, GameData.getCurrentMode()).Then(data => {
             if (data == null) {
@@ -49,25 +49,20 @@ public class LevelTextUpdateWorkflow : MonoBehaviour
                 textLevel.text += StreamData.T("ui.level").Replace("{0}", data.level);
             } catch (Exception) { }
 
-            displayedLevel = GameData.currentLevel;
-
             // Levels with an id at or above LEVEL4_ID need the purchase.
             bool shouldAskForPayment = !GameData.isGamePurchased() && !(GameData.currentLevel < LEVEL4_ID);
-            // The chapter intro only shows on a level "01" when the level has not been restarted.
-            bool shouldShowChapterText = chapterText != null && data.level == "01" && GameData.restartCount == 0;
+            // The chapter intro only shows on a level "01" when the level has not been restarted,
+            // and only when the chapter has its title and intro.
+            bool shouldShowChapterText = chapterText != null && data.level == "01" && GameData.restartCount == 0 && StreamData.GetChapterTexts(data.chapter).Length >= 2;
             bool shouldPrepareForPayment = !GameData.isGamePurchased() && data.chapter == "01" && data.level == "01";
 
             if (shouldShowChapterText) {
                 string[] texto = StreamData.GetChapterTexts(data.chapter);
-                // When the chapter has fewer than two texts, nothing runs and move stays in its
-                // current state.
                 if (texto.Length >= 2) {
                     move.enabled = false;
                     chapterText.Show(texto[0], texto[1], () => {
                         if (shouldPrepareForPayment) {
                             beforeWeStart.SetActive(true);
-                            // A listener is added each time this path runs, so repeated visits
-                            // stack handlers.
                             beforeWeStartButton.onClick.AddListener(() => {
                                 beforeWeStart.SetActive(false);
                                 StartLevel(data);

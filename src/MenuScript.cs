@@ -226,7 +226,8 @@ public class MenuScript : MonoBehaviour
 							backButton.SetActive(true);	
 						});
 					}).Catch(Debug.LogError);
-			});
+			})
+			.Catch(Debug.LogError);
 
 	}
 

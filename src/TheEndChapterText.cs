@@ -52,9 +52,9 @@ public class TheEndChapterText : MonoBehaviour {
             if (textes.Length >= 2) {
                 chapterTexts.Show(textes[0], textes[1], null);
             } else {
-                // Start runs again and waits on GetIndex again, until chapter "10" has at least
-                // two texts.
-                Start();
+                // Start runs again a moment later and waits on GetIndex again, until chapter "10"
+                // has at least two texts.
+                AnimationHelper.Animations.setTimeout(this, Start, 100);
             }
         });
     }

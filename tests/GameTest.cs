@@ -58,6 +58,19 @@ public abstract class GameTest : IDisposable
 		return screen.Contains("[ChapterContinue]") ? Do("click ChapterContinue", "time 0.5") : screen;
 	}
 
+	/// <summary>Reads the data again, then leaves out a key's texts, as a texts.json without them.</summary>
+	protected static void WithoutTexts(string key)
+	{
+		StreamData.indexFile = "./index.json";
+		StreamData.GetIndex();
+		var field = typeof(StreamData).GetField("texts", BindingFlags.NonPublic | BindingFlags.Static);
+		var texts = (Array)field.GetValue(null);
+		var kept = texts.Cast<object>().Where(text => (string)text.GetType().GetField("key").GetValue(text) != key).ToArray();
+		var array = Array.CreateInstance(texts.GetType().GetElementType(), kept.Length);
+		Array.Copy(kept, array, kept.Length);
+		field.SetValue(null, array);
+	}
+
 	/// <summary>The map's rows, top first, as the screen prints them.</summary>
 	protected static string[] Map(string screen) =>
 		screen.Split('\n').SkipWhile(line => !line.StartsWith("turn ")).Skip(1).Where(line => line.Length > 0).ToArray();
@@ -65,6 +78,8 @@ public abstract class GameTest : IDisposable
 	public void Dispose()
 	{
 		Host.Reset();
+		// Names the index again, so the next test reads all the data afresh.
+		StreamData.indexFile = "index.json";
 		Console.SetError(standardError);
 		if (Directory.Exists(dataDir)) Directory.Delete(dataDir, true);
 	}

@@ -54,9 +54,10 @@ public class HudTests : GameTest
 
 		Moves("RRR");
 		Assert.InRange(clock.progress, 0.9f, 1f);
-		Moves("R");
+		Input.Hold("RightArrow");
 		var lowest = clock.progress;
-		for (int frame = 0; frame < 60; frame++, Host.Frame()) lowest = Math.Min(lowest, clock.progress);
+		for (int frame = 0; frame < 29; frame++, Host.Frame()) lowest = Math.Min(lowest, clock.progress);
+		Input.Release("RightArrow");
 		Assert.True(lowest < 0);
 
 		GameObject.Find("MenuButton").GetComponent<Button>().onClick.Invoke();

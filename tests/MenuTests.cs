@@ -133,5 +133,13 @@ public class MenuTests : GameTest
 		GameData.gotoNextLevel();
 		Assert.Contains("Fin de la démo", Do("time 0.5"));
 		Assert.StartsWith("== LevelSelector ==", Do("key Submit1"));
+
+		// With chapter 10 short of its texts, the end still opens and its buttons work.
+		WithoutTexts("chapter.10");
+		GameData.saveCurrentMode("story");
+		GameData.currentLevel = 2;
+		GameData.gotoNextLevel();
+		Assert.Contains("Merci d'avoir joué !", Do("time 0.5", "click Credits", "time 1"));
+		Assert.StartsWith("== LevelSelector ==", Do("click Menu"));
 	}
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -27,6 +28,12 @@ public class PlayTests : GameTest
 		Assert.DoesNotContain("[ChapterContinue]", screen);
 		Assert.Contains("Maintenez une direction pour avancer", screen);
 		Assert.Equal("#S@c.E#", Map(Do("right"))[2]);
+
+		// A chapter with no intro starts its level 01 at once.
+		WithoutTexts("chapter.01");
+		screen = StartLevel("story", 0);
+		Assert.DoesNotContain("[ChapterContinue]", screen);
+		Assert.Contains("Maintenez une direction pour avancer", Do("time 1"));
 	}
 
 	[Fact]
@@ -93,6 +100,15 @@ public class PlayTests : GameTest
 		var guards = Object.FindObjectOfType<DocM>().docs.Where(guard => guard.gameObject.activeSelf).ToList();
 		Assert.Equal(2, guards.Count);
 		Assert.Equal(guards[0].turn - 6, guards[1].turn);
+
+		// A teleport in a patrol leads to the faced cell, shifted as every point of the path is.
+		var path = new List<Vector3>();
+		var orientations = new List<Orientation>();
+		var teleportations = new List<Vector3?>();
+		var patrol = new DocM.Data(new List<Vector3> { new Vector3(2, 3, 1), new Vector3(5, 3, 0) }, new List<Orientation> { Orientation.RIGHT, Orientation.RIGHT }, 0);
+		DocM.BuildFullPath(patrol, ref path, ref orientations, ref teleportations, new Vector3(0, 0.2f, 0));
+		Assert.Equal(new Vector3(2, 3.2f, 1), path[0]);
+		Assert.Equal(new Vector3(3, 3.2f, 1), teleportations[0]);
 	}
 
 	[Fact]
@@ -179,6 +195,7 @@ public class PlayTests : GameTest
 		var screen = Moves("RLRLRL");
 		Assert.Contains("Paradoxe !", screen);
 		Assert.Contains("Paradoxe !", Do("key Submit1"));
+		Assert.Equal(6, GameData.getTurnCount());
 
 		screen = Do("time 0.5", "key Submit1", "time 0.5");
 		Assert.Equal(1, GameData.restartCount);
