@@ -196,7 +196,7 @@ public class Move : MonoBehaviour
 
 		bool continousMove = false;
 		if (!releasedInput && orientation != Orientation.NONE && plannedOrientation == orientation) {
-			var test = planPosition(tilemap, plannedOrientation, EndPosition, canWalk); // Wasted computation eh !? But so far I find it better than WST-76
+			var test = planPosition(tilemap, plannedOrientation, EndPosition, canWalk);
 			if (test == EndPosition) {
 				continousMove = true;
 				releasedInput = false;
@@ -286,7 +286,7 @@ public class Move : MonoBehaviour
 			
 			// Without input mid-move the plan is dropped, so a released key doesn't queue another
 			// step.
-			if (moveProgress < 1f) // context: NES-46
+			if (moveProgress < 1f)
 				plannedOrientation = Orientation.NONE;
 		}
 

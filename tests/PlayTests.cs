@@ -6,7 +6,7 @@ using Xunit;
 
 /// <summary>
 /// Playing a level: its start, moves, the time loop, guards, capsules, doors, teleporters, losing,
-/// winning and the final level (jobs J6 to J14 and J19).
+/// winning and the final level.
 /// </summary>
 public class PlayTests : GameTest
 {
