@@ -74,9 +74,9 @@ public class Analytics
     SendRequest(GetRequest(action));
   }
 
-  public static void TrackEvent(string requestaction, string category, string action, string name = "", int? value = null, string data = null)
+  public static void TrackEvent(string requestAction, string category, string action, string name = "", int? value = null, string data = null)
   {
-    SendRequest(GetTrackEventRequest(requestaction, category, action, name, value, data));
+    SendRequest(GetTrackEventRequest(requestAction, category, action, name, value, data));
   }
 
   /// <summary>

@@ -39,8 +39,8 @@ public class DocM : MonoBehaviour {
   /// <summary>
   /// Echoes are created before ticking, so a newly added one moves on this same turn.
   /// </summary>
-  public void TickTurn(int turnCount, int turnBeforeloop, Transform parent, Vector3 positionOffset, System.Action<Vector3, Vector3, Transform> AnimateTP, PathFollower.IsHolomur IsHolomur) {
-    createDocs(turnCount, turnBeforeloop, parent, positionOffset);
+  public void TickTurn(int turnCount, int turnBeforeLoop, Transform parent, Vector3 positionOffset, System.Action<Vector3, Vector3, Transform> AnimateTP, PathFollower.IsHolomur IsHolomur) {
+    createDocs(turnCount, turnBeforeLoop, parent, positionOffset);
     docs.ForEach(d => d.TickTurn(AnimateTP, IsHolomur));
   }
 
@@ -48,10 +48,10 @@ public class DocM : MonoBehaviour {
     docs.ForEach(d => d.UpdateOrientation());
   }
 
-  public void createDocs(int turnCount, int turnBeforeloop, Transform parent, Vector3 positionOffset) {
+  public void createDocs(int turnCount, int turnBeforeLoop, Transform parent, Vector3 positionOffset) {
 
     // Add a new Path if necessary
-    int desiredLoop = (data.offset + turnCount) / turnBeforeloop + 1;
+    int desiredLoop = (data.offset + turnCount) / turnBeforeLoop + 1;
     while (docs.Count < desiredLoop) {
       var newDoc = docMPool.Spawn();
       // Parked off-screen until its real position is set below.
@@ -66,7 +66,7 @@ public class DocM : MonoBehaviour {
       if (docs.Count == 0)
         pathfollower.turn = turnCount + data.offset - 1;
       else
-        pathfollower.turn = docs.Last().turn - turnBeforeloop;
+        pathfollower.turn = docs.Last().turn - turnBeforeLoop;
 
       newDoc.SetActive(true);
 

@@ -125,10 +125,10 @@ public class DriverChapterText : MonoBehaviour {
   }
 
   public void Hide() {
-    StartCoroutine(Fadout());
+    StartCoroutine(FadeOut());
   }
 
-  IEnumerator Fadout() {
+  IEnumerator FadeOut() {
     float durationInSec = 0.8f;
     // Counts elapsed time in frame steps, so the last frame may stop short of full transparency;
     // deactivation then hides the panel.

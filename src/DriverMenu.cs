@@ -111,15 +111,15 @@ public class DriverMenu : MonoBehaviour {
 
   private IEnumerator<object> MoveLineToTarget(Vector3 target, bool open) {
     Vector3 initialPos = hLine.anchoredPosition;
-    float duractionInSec = 0.4f; // sec
-    for (float i = 0f; i <= duractionInSec; i += Time.deltaTime) {
+    float durationInSec = 0.4f; // sec
+    for (float i = 0f; i <= durationInSec; i += Time.deltaTime) {
       // The line moves during the first half when opening and the second half when closing, since
       // the factor 2 and the -1 offset are clamped to 0..1.
-      hLine.anchoredPosition = Vector3.Lerp(initialPos, target, TweenCore.Easing.QuadInOut(Mathf.Clamp01(i*2/duractionInSec - (open ? 0f : 1f))));
+      hLine.anchoredPosition = Vector3.Lerp(initialPos, target, TweenCore.Easing.QuadInOut(Mathf.Clamp01(i*2/durationInSec - (open ? 0f : 1f))));
       if (open) {
-        mask.fillAmount = TweenCore.Easing.QuadIn(i / duractionInSec);
+        mask.fillAmount = TweenCore.Easing.QuadIn(i / durationInSec);
       } else {
-        mask.fillAmount = 1-TweenCore.Easing.QuadOut(i / duractionInSec);
+        mask.fillAmount = 1-TweenCore.Easing.QuadOut(i / durationInSec);
       }
       yield return -1;
     }

@@ -46,12 +46,12 @@ public class DriverQualitySwitch : MonoBehaviour {
   }
 
   private IEnumerator<object> MoveTickerToTarget(float targetAngle) {
-    float initialOrientation = Ticker.eulerAngles.z;
-    float duractionInSec = 0.4f; // sec
-    for (float i = 0f; i <= duractionInSec*0.9f; i += Time.deltaTime) {
+    float initialAngle = Ticker.eulerAngles.z;
+    float durationInSec = 0.4f; // sec
+    for (float i = 0f; i <= durationInSec*0.9f; i += Time.deltaTime) {
       // Stops at 90% of the duration, then snaps to the target. LerpAngle takes the shortest way
       // around.
-      Ticker.eulerAngles = new Vector3(Ticker.eulerAngles.x, Ticker.eulerAngles.y, Mathf.LerpAngle(initialOrientation, targetAngle, Tweens.TweenRewindEase(i / duractionInSec)));
+      Ticker.eulerAngles = new Vector3(Ticker.eulerAngles.x, Ticker.eulerAngles.y, Mathf.LerpAngle(initialAngle, targetAngle, Tweens.TweenRewindEase(i / durationInSec)));
       yield return -1;
     }
     Ticker.eulerAngles = new Vector3(Ticker.eulerAngles.x, Ticker.eulerAngles.y, targetAngle);

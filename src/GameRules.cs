@@ -770,9 +770,9 @@ public class GameRules : MonoBehaviour
         if (heroMove == null) return;
 
         var lastHeroGridPos = tilemap.WorldToCell(heroPos);
-        var lastHeroPrevGridPost = tilemap.WorldToCell(heroPrevPos);
+        var lastHeroPrevGridPos = tilemap.WorldToCell(heroPrevPos);
 
-        checkLoseConditions(lastHeroGridPos, lastHeroPrevGridPost, turnOffset);
+        checkLoseConditions(lastHeroGridPos, lastHeroPrevGridPos, turnOffset);
 
         // if the hero is on the end position => finished
         checkWinConditions(lastHeroGridPos);
@@ -814,19 +814,19 @@ public class GameRules : MonoBehaviour
 	    foreach (var clone in entityList)
 	    {
 		    var follower = clone.GetComponent<PathFollower>();
-		    var diggy = clone.GetComponent<SelfAnimated>();
+		    var animated = clone.GetComponent<SelfAnimated>();
 		    // Positions are read one turn ahead, since the copy's turn index has not moved forward
 		    // yet when the checks run.
 		    var clonePreNextPos = tilemap.WorldToCell(follower.GetPosition(follower.turn + 1 + turnOffset));
 		    var clonePreCurrPos = tilemap.WorldToCell(follower.GetPosition(follower.turn + turnOffset));
 
 		    // get the current animation
-		    var diggyDirectionX = 0;
-		    var diggyDirectionY = 0;
-		    if (diggy.gameObject.activeSelf && diggy.currentAnimation != null)
+		    var directionX = 0;
+		    var directionY = 0;
+		    if (animated.gameObject.activeSelf && animated.currentAnimation != null)
 		    {
-			    diggyDirectionX = diggy.currentAnimation.Contains("LEFT") ? -1 : diggy.currentAnimation.Contains("RIGHT") ? 1 : 0;
-			    diggyDirectionY = diggy.currentAnimation.Contains("DOWN") ? -1 : diggy.currentAnimation.Contains("UP") ? 1 : 0;
+			    directionX = animated.currentAnimation.Contains("LEFT") ? -1 : animated.currentAnimation.Contains("RIGHT") ? 1 : 0;
+			    directionY = animated.currentAnimation.Contains("DOWN") ? -1 : animated.currentAnimation.Contains("UP") ? 1 : 0;
             }
 
 		    if (heroCurrGridPos == clonePreNextPos
@@ -842,7 +842,7 @@ public class GameRules : MonoBehaviour
 		    {
 			    // The facing direction comes from the name of the current animation; with no
 			    // animation it is (0,0) and only the copy's own cell is checked.
-			    var seekingPos = clonePreNextPos + new Vector3Int(diggyDirectionX * i, diggyDirectionY * i, 0);
+			    var seekingPos = clonePreNextPos + new Vector3Int(directionX * i, directionY * i, 0);
 			    if (!heroCanSeeAt(seekingPos)) break;
 			    if (heroCurrGridPos == seekingPos) { TriggerLose(clone); return; }
 		    }

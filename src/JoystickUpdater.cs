@@ -52,8 +52,8 @@ public class JoystickUpdater : MonoBehaviour
         // Touches over the menu do not move the joystick, but a touch ending there still saves the
         // current position.
         if (!GameData.tapInMenu(t.position)) {
-          Vector3 worldwidePosition = cam.ScreenToWorldPoint(t.position);
-          virtualJoystick.transform.position = new Vector3(worldwidePosition.x, worldwidePosition.y, virtualJoystick.transform.position.z);
+          Vector3 worldPosition = cam.ScreenToWorldPoint(t.position);
+          virtualJoystick.transform.position = new Vector3(worldPosition.x, worldPosition.y, virtualJoystick.transform.position.z);
         }
         if (t.phase == TouchPhase.Ended) {
           RectTransform rt = virtualJoystick.transform as RectTransform;

@@ -57,10 +57,10 @@ public class LevelTextUpdateWorkflow : MonoBehaviour
             bool shouldPrepareForPayment = !GameData.isGamePurchased() && data.chapter == "01" && data.level == "01";
 
             if (shouldShowChapterText) {
-                string[] texto = StreamData.GetChapterTexts(data.chapter);
-                if (texto.Length >= 2) {
+                string[] texts = StreamData.GetChapterTexts(data.chapter);
+                if (texts.Length >= 2) {
                     move.enabled = false;
-                    chapterText.Show(texto[0], texto[1], () => {
+                    chapterText.Show(texts[0], texts[1], () => {
                         if (shouldPrepareForPayment) {
                             beforeWeStart.SetActive(true);
                             beforeWeStartButton.onClick.AddListener(() => {

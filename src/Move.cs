@@ -194,16 +194,16 @@ public class Move : MonoBehaviour
 		if (!touching)
 			releasedInput = true;
 
-		bool continousMove = false;
+		bool continuousMove = false;
 		if (!releasedInput && orientation != Orientation.NONE && plannedOrientation == orientation) {
 			var test = planPosition(tilemap, plannedOrientation, EndPosition, canWalk);
 			if (test == EndPosition) {
-				continousMove = true;
+				continuousMove = true;
 				releasedInput = false;
 			}
 
 		}
-		return continousMove;
+		return continuousMove;
 	}
 
 	/// <summary>

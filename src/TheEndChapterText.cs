@@ -12,10 +12,10 @@ public class TheEndChapterText : MonoBehaviour {
     public Image fader;
 
     public void ShowCredits() {
-        StartCoroutine(Fadout());
+        StartCoroutine(FadeOut());
     }
 
-    private IEnumerator Fadout() {
+    private IEnumerator FadeOut() {
         float durationInSec = 0.6f;
         fader.enabled = true;
         // Alpha rises from 0 to 1 over 0.6 seconds; 0.3 s in gives alpha 0.5. The last frame can
