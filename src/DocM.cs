@@ -60,7 +60,7 @@ public class DocM : MonoBehaviour {
 
       PathFollower pathfollower = newDoc.GetComponent<PathFollower>();
 
-      pathfollower.teleportations = new System.Collections.Generic.List<System.Nullable<Vector3>>();
+      pathfollower.teleportations = new List<Vector3?>();
       BuildFullPath(data, ref pathfollower.path, ref pathfollower.orientations, ref pathfollower.teleportations, positionOffset);
 
       if (docs.Count == 0)

@@ -63,7 +63,7 @@ public class DriverChapterText : MonoBehaviour {
 
     foreach (Image i in images) {
       // Restores full opacity, because a previous Hide faded everything to zero alpha.
-      i.color = new Color(i.color.r, i.color.g, i.color.b, 1.0f);;
+      i.color = new Color(i.color.r, i.color.g, i.color.b, 1.0f);
     }
     foreach (Text t in texts) {
       // The input field's placeholder text keeps its own alpha.

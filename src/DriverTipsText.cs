@@ -31,7 +31,7 @@ public class DriverTipsText : MonoBehaviour {
     StartCoroutine(DoAnimate(nextText));
   }
 
-  System.Collections.Generic.IEnumerator<object> DoAnimate (string nextText) {
+  IEnumerator<object> DoAnimate (string nextText) {
     // Reveals the text character by character over 0.8 s. Remove keeps at least one character; the
     // full string is set after the loop. Empty text skips straight to clearing.
     if (nextText.Length > 0) {
@@ -52,13 +52,13 @@ public class DriverTipsText : MonoBehaviour {
   }
 
   public void MoveToUpperPosition () {
-    StartCoroutine(MoveToUpperPosition((int) 120));
+    StartCoroutine(MoveToUpperPosition(120));
   }
 
   /// <summary>
   /// Exponential ease-in, so it starts slowly and speeds up toward y = 120.
   /// </summary>
-  System.Collections.Generic.IEnumerator<object> MoveToUpperPosition (int targetY) {
+  IEnumerator<object> MoveToUpperPosition (int targetY) {
     float durationInSec = 1.8f;
     float initialY = tipField.rectTransform.anchoredPosition.y;
     for (float i = 0f; i <= durationInSec; i += Time.deltaTime) {

@@ -554,7 +554,7 @@ public class GameRules : MonoBehaviour
 
 	private void RewindTime(float turnDuration)
 	{
-		var clone = createClone();
+		createClone();
 		InitAnimations(turnDuration);
 		ResumeAnimations();
         updateDialogTexts();
@@ -564,9 +564,8 @@ public class GameRules : MonoBehaviour
 	{
 		var entities = FindWalkersEndTurnPositions();
 		var doors = mapObjects.transform.GetComponentsInChildren<DriverDoor>();
-		for (int i = 0; i < doors.Length; i++)
+		foreach (var door in doors)
 		{
-			var door = doors[i];
 			bool anyWalkerIsOnTrigger = entities.Exists(w =>
 			{
 				var walkerCell = tilemap.WorldToCell(w.endPosition);
@@ -618,7 +617,7 @@ public class GameRules : MonoBehaviour
 					AnimateTP(origin, nextTp, hero.transform);
 					// The teleport is recorded from the origin at the same turn as the path entry,
 					// so copies replay it at the same moment.
-					teleportations.Add((origin + START_POS_OFFSET - new Vector3(0.5f, 0.5f, 0f)));
+					teleportations.Add(origin + START_POS_OFFSET - new Vector3(0.5f, 0.5f, 0f));
 					// Only one teleport per turn; return skips adding the null, so exactly one
 					// entry is added each turn.
 					return;
@@ -653,9 +652,9 @@ public class GameRules : MonoBehaviour
     {
         if (clones == null) return;
 
-        foreach (var child in clones.transform)
+        foreach (Transform child in clones.transform)
         {
-            var clone = ((Transform)child).GetComponent<PathFollower>();
+            var clone = child.GetComponent<PathFollower>();
 			clone.TickTurn(AnimateTP, isHolomurWorld);
 		}
     }
@@ -670,9 +669,9 @@ public class GameRules : MonoBehaviour
     {
         if (clones == null) return;
 
-        foreach (var child in clones.transform)
+        foreach (Transform child in clones.transform)
         {
-            var clone = ((Transform)child).GetComponent<PathFollower>();
+            var clone = child.GetComponent<PathFollower>();
             clone.UpdateOrientation();
         }
     }
@@ -884,9 +883,8 @@ public class GameRules : MonoBehaviour
 
 	private bool isDoorOpen(Vector3Int pos)
 	{
-		foreach (var child in mapObjects.transform) {
-			var obj = child as Transform;
-			if (obj != null && obj.CompareTag("Door"))
+		foreach (Transform obj in mapObjects.transform) {
+			if (obj.CompareTag("Door"))
 			{
 				// The second child of a door object is its blocking part; an enabled collider
 				// there means the door is shut.
@@ -960,10 +958,9 @@ public class GameRules : MonoBehaviour
 
 	private void reactivatePickedCollectibles()
     {
-        foreach (var child in mapObjects.transform)
+        foreach (Transform obj in mapObjects.transform)
         {
-            var obj = child as Transform;
-            if (obj != null && obj.CompareTag("Collectible") && !obj.gameObject.activeSelf)
+            if (obj.CompareTag("Collectible") && !obj.gameObject.activeSelf)
                 obj.gameObject.SetActive(true);
         }
     }
@@ -973,9 +970,8 @@ public class GameRules : MonoBehaviour
         if (mapObjects == null) return;
         // Synchro2D : Collectible rotation around animation
         var animators = mapObjects.GetComponentsInChildren<Animator>();
-        for (int i = 0; i < animators.Length; i++)
+        foreach (var animator in animators)
         {
-	        var animator = animators[i];
             // Every collectible is set to the same start time, so their spin stays in step at each
             // loop.
             animator.Play("CollectibleIddle", 0, turnBeforeLoop * turnDuration);
@@ -987,16 +983,14 @@ public class GameRules : MonoBehaviour
         if (mapObjects != null)
         {
             var animators = mapObjects.GetComponentsInChildren<Animator>();
-            for (int i = 0; i < animators.Length; i++)
+            foreach (var animator in animators)
 	        {
-		        var animator = animators[i];
                 animator.StartPlayback();
             }
 
             var animateds = mapObjects.GetComponentsInChildren<SelfAnimated>();
-            for (int i = 0; i < animateds.Length; i++)
+            foreach (var animated in animateds)
 			{
-	            var animated = animateds[i];
                 animated.animate = false;
             }
         }
@@ -1006,9 +1000,8 @@ public class GameRules : MonoBehaviour
         if (clones != null)
         {
             var cloneAnimateds = clones.GetComponentsInChildren<SelfAnimated>();
-            for (int i = 0; i < cloneAnimateds.Length; i++)
+            foreach (var cloneAnimated in cloneAnimateds)
 	        {
-		        var cloneAnimated = cloneAnimateds[i];
                 cloneAnimated.Pause();
             }
         }
@@ -1016,9 +1009,8 @@ public class GameRules : MonoBehaviour
         if (docMParent != null)
         {
             var docMAnimateds = docMParent.GetComponentsInChildren<SelfAnimated>();
-            for (int i = 0; i < docMAnimateds.Length; i++)
+            foreach (var docAnimated in docMAnimateds)
 	        {
-		        var docAnimated = docMAnimateds[i];
                 docAnimated.Pause();
             }
         }
@@ -1035,9 +1027,8 @@ public class GameRules : MonoBehaviour
         if (clones != null)
         {
             var cloneAnimateds = clones.GetComponentsInChildren<SelfAnimated>();
-            for (int i = 0; i < cloneAnimateds.Length; i++)
+            foreach (var cloneAnimated in cloneAnimateds)
 			{
-	            var cloneAnimated = cloneAnimateds[i];
                 cloneAnimated.Resume();
             }
         }
@@ -1045,9 +1036,8 @@ public class GameRules : MonoBehaviour
         if (docMParent != null)
         {
             var docMAnimateds = docMParent.GetComponentsInChildren<SelfAnimated>();
-			for (int i = 0; i < docMAnimateds.Length; i++)
+			foreach (var docAnimated in docMAnimateds)
 			{
-				var docAnimated = docMAnimateds[i];
                 docAnimated.Resume();
             }
         }
@@ -1055,17 +1045,15 @@ public class GameRules : MonoBehaviour
         if (mapObjects != null)
         {
             var animators = mapObjects.GetComponentsInChildren<Animator>();
-			for (int i = 0; i < animators.Length; i++)
+			foreach (var animator in animators)
 	        {
-		        var animator = animators[i];
                 animator.StopPlayback();
             }
 
             var animateds = mapObjects.GetComponentsInChildren<SelfAnimated>();
-			for (int i = 0; i < animateds.Length; i++)
+			foreach (var animated in animateds)
 			{
-				var docAnimated = animateds[i];
-                docAnimated.animate = true;
+                animated.animate = true;
             }
         }
 

@@ -24,7 +24,6 @@ public class JoystickUpdater : MonoBehaviour
   public Vector3 InputStaticScreenPosition { get { return inputStaticPosition; } }
 
   void Start() {
-    RectTransform rt = virtualJoystick.transform as RectTransform;
     cam = GameObject.FindWithTag("MainCamera").GetComponent<Camera>();
   }
 

@@ -13,10 +13,9 @@ public class JsonHelper
     /// </summary>
     public static T[] getJsonArray<T>(string json)
     {
-        string newJson = json;
         try
         {
-            Wrapper<T> wrapper = JsonUtility.FromJson<Wrapper<T>>(newJson);
+            Wrapper<T> wrapper = JsonUtility.FromJson<Wrapper<T>>(json);
             return wrapper.data;
         }
         catch (Exception ex)
@@ -185,7 +184,7 @@ public class LevelData {
           // The prefab's first point is cloned whenever the list has more points than the prefab
           // has children.
           if (md.transform.childCount <= i) {
-            point = GameObject.Instantiate(md.transform.GetChild(0), md.transform) as Transform;
+            point = GameObject.Instantiate(md.transform.GetChild(0), md.transform);
           } else {
             point = md.transform.GetChild(i);
           }

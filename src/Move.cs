@@ -196,8 +196,7 @@ public class Move : MonoBehaviour
 
 		bool continuousMove = false;
 		if (!releasedInput && orientation != Orientation.NONE && plannedOrientation == orientation) {
-			var test = planPosition(tilemap, plannedOrientation, EndPosition, canWalk);
-			if (test == EndPosition) {
+			if (planPosition(tilemap, plannedOrientation, EndPosition, canWalk) == EndPosition) {
 				continuousMove = true;
 				releasedInput = false;
 			}
@@ -212,7 +211,7 @@ public class Move : MonoBehaviour
 	Vector3 ScreenToWorld(float x, float y) {
 		var camera = Camera.current;
 		var screenSpace = camera.WorldToScreenPoint (transform.position);
-		return camera.ScreenToWorldPoint(new Vector3(x, (float)camera.pixelHeight - y, screenSpace.z));
+		return camera.ScreenToWorldPoint(new Vector3(x, camera.pixelHeight - y, screenSpace.z));
 	}
 
 	Rect ScreenRect(int x, int y, int w, int h) {
