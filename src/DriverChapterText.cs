@@ -117,11 +117,11 @@ public class DriverChapterText : MonoBehaviour {
     return "Doc";
   }
 
-  Sprite PickRandom(Sprite[] docSprites) {
+  Sprite PickRandom(Sprite[] sprites) {
     // An empty set gives no portrait instead of an out-of-range index.
-    if (docSprites.Length == 0)
+    if (sprites.Length == 0)
       return null;
-    return docSprites[UnityEngine.Random.Range(0, docSprites.Length)];
+    return sprites[UnityEngine.Random.Range(0, sprites.Length)];
   }
 
   public void Hide() {

@@ -903,13 +903,13 @@ public class GameRules : MonoBehaviour
 	private void updateDialogTexts()
 	{
         // dynamic doc-m text
-        var clones = docM.docs.Where(pf => pf.gameObject.activeSelf).Select(pf => pf.gameObject).Reverse().ToArray();
+        var docs = docM.docs.Where(pf => pf.gameObject.activeSelf).Select(pf => pf.gameObject).Reverse().ToArray();
         var docm2Dialogs = dialogLines.Where(dld => dld.talker == DialogTalker.Doc2).ToArray();
-		for(int i = 0; i < clones.Length && i < docm2Dialogs.Length; i++)
+		for(int i = 0; i < docs.Length && i < docm2Dialogs.Length; i++)
         {
-            var clone = clones[i];
-            docm2Dialogs[i].speech.target = clone;
-            docm2Dialogs[i].speech.transform.position = clone.transform.position;
+            var doc = docs[i];
+            docm2Dialogs[i].speech.target = doc;
+            docm2Dialogs[i].speech.transform.position = doc.transform.position;
         }
 
         // dynamic Hero Echo text

@@ -194,7 +194,7 @@ public class LevelData {
     }
 
     // Each tile name must match a loaded tile asset, because First throws if none matches.
-    var tileTypes = data.tileTypes.Select(path => AssetProvider.tiles.First(t => t.name == path)).ToArray();
+    var tileTypes = data.tileTypes.Select(tileName => AssetProvider.tiles.First(t => t.name == tileName)).ToArray();
     var tilesToBeSet = data.tiles.Select(tileId => tileId == -1 ? null : tileTypes[tileId]);
     // Adding 0.5 maps the cell centre, so flooring after the transform lands inside the target
     // cell; the enumeration order of the bounds matches the order GetTilesBlock used.
